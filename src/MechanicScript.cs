@@ -10,7 +10,6 @@ using System.IO;
 using System.Drawing;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Forms.VisualStyles;
-using NativeUI.PauseMenu;
 using ini;
 using iFruitAddon;
 
