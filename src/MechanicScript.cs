@@ -670,11 +670,11 @@ public class MechanicScript : Script
 						var bikeWheelIndex = auto.GetMod(VehicleMod.BackWheels);
 						bool[] extra = new bool[25];
 
-						for (int i = 0; i < 8; i++)
+						for (int i = 0; i < 9; i++)
 						{
-							if (auto.ExtraExists(i))
+							if (auto.ExtraExists(i + 1))
 							{
-								extra[i] = auto.IsExtraOn(i);
+								extra[i] = auto.IsExtraOn(i + 1);
 							}
 							else
 							{
