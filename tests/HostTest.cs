@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using GTA;
 using GTA.Math;
 using iFruitAddon;
+using ini;
 using Xunit;
 
 // The stand-ins keep static state and the script works in the current folder: one test at a time.
@@ -50,6 +52,17 @@ public abstract class HostTest
 	{
 		CustomiFruit.Dial("Mechanic");
 		Tick(3100);
+	}
+
+	/// <summary>A named slot in Saved_Cars.ini, as a save leaves it; pairs of key and value add to it or replace.</summary>
+	protected static void Slot(int slot, string name, params string[] pairs)
+	{
+		var ini = new IniFile(Cars);
+		string[] all = new[] { "Model", "1234", "NameFile", name, "PlateNum", name, "NeonColor", "0", "smokeColor", "0", "Destroy", "True" }.Concat(pairs).ToArray();
+		for (int i = 0; i < all.Length; i += 2)
+		{
+			ini.WriteValue("Car" + slot, all[i], all[i + 1]);
+		}
 	}
 
 	protected static string Value(int slot, string key) => ScriptSettings.Load(Cars).GetValue("Car" + slot, key, "missing");
