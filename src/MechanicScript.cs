@@ -321,30 +321,30 @@ public class MechanicScript : Script
 			{
 				MyIni.WriteValue("Car" + select, "wheelType", MiaAuto.WheelType.ToString());
 			}
-			if (!(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 18) == property.GetValue<bool>("Car" + select, "turboState", false)))
+			if (!(Function.Call<bool>(GTA.Native.Hash.IS_TOGGLE_MOD_ON, MiaAuto, 18) == property.GetValue<bool>("Car" + select, "turboState", false)))
 			{
-				MyIni.WriteValue("Car" + select, "turboState", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 18).ToString());
+				MyIni.WriteValue("Car" + select, "turboState", Function.Call<bool>(GTA.Native.Hash.IS_TOGGLE_MOD_ON, MiaAuto, 18).ToString());
 			}
-			if (!(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 20) == property.GetValue<bool>("Car" + select, "smokeState", false)))
+			if (!(Function.Call<bool>(GTA.Native.Hash.IS_TOGGLE_MOD_ON, MiaAuto, 20) == property.GetValue<bool>("Car" + select, "smokeState", false)))
 			{
-				MyIni.WriteValue("Car" + select, "smokeState", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 20).ToString());
+				MyIni.WriteValue("Car" + select, "smokeState", Function.Call<bool>(GTA.Native.Hash.IS_TOGGLE_MOD_ON, MiaAuto, 20).ToString());
 			}
-			if (!(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 22) == property.GetValue<bool>("Car" + select, "xenonState", false)))
+			if (!(Function.Call<bool>(GTA.Native.Hash.IS_TOGGLE_MOD_ON, MiaAuto, 22) == property.GetValue<bool>("Car" + select, "xenonState", false)))
 			{
-				MyIni.WriteValue("Car" + select, "xenonState", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 22).ToString());
+				MyIni.WriteValue("Car" + select, "xenonState", Function.Call<bool>(GTA.Native.Hash.IS_TOGGLE_MOD_ON, MiaAuto, 22).ToString());
 			}
 			if (!(MiaAuto.CanTiresBurst == property.GetValue<bool>("Car" + select, "bulletproofTiresState", false)))
 			{
 				MyIni.WriteValue("Car" + select, "bulletproofTiresState", MiaAuto.CanTiresBurst.ToString());
 			}
-			if (!(Function.Call<int>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 23) == property.GetValue<int>("Car" + select, "frontWheelIndex", 0)) && !(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 23) == property.GetValue<bool>("Car" + select, "customTires", false)))
+			if (!(Function.Call<int>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 23) == property.GetValue<int>("Car" + select, "frontWheelIndex", 0)) || !(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD_VARIATION, MiaAuto, 23) == property.GetValue<bool>("Car" + select, "customTires", false)))
 			{
-				MyIni.WriteValue("Car" + select, "customTires", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 23).ToString());
+				MyIni.WriteValue("Car" + select, "customTires", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD_VARIATION, MiaAuto, 23).ToString());
 				MyIni.WriteValue("Car" + select, "frontWheelIndex", Function.Call<int>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 23).ToString());
 			}
-			if (!(Function.Call<int>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 24) == property.GetValue<int>("Car" + select, "bikeWheelIndex", 0)) && !(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 24) == property.GetValue<bool>("Car" + select, "customTiresBikes", false)))
+			if (!(Function.Call<int>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 24) == property.GetValue<int>("Car" + select, "bikeWheelIndex", 0)) || !(Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD_VARIATION, MiaAuto, 24) == property.GetValue<bool>("Car" + select, "customTiresBikes", false)))
 			{
-				MyIni.WriteValue("Car" + select, "customTiresBikes", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 24).ToString());
+				MyIni.WriteValue("Car" + select, "customTiresBikes", Function.Call<bool>(GTA.Native.Hash.GET_VEHICLE_MOD_VARIATION, MiaAuto, 24).ToString());
 				MyIni.WriteValue("Car" + select, "bikeWheelIndex", Function.Call<int>(GTA.Native.Hash.GET_VEHICLE_MOD, MiaAuto, 24).ToString());
 			}
 			if (!(MiaAuto.IsExtraOn(1) == property.GetValue<bool>("Car" + select, "extra1", false)))
