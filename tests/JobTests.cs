@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using GTA;
+using GTA.Math;
 using GTA.Native;
 using ini;
 using Xunit;
@@ -123,6 +124,117 @@ public class JobTests : HostTest
 		Assert.All(File.ReadAllLines(Cars).SkipWhile(line => line != "[Car1]").Skip(1), line => Assert.EndsWith("=", line));
 		Assert.Equal("Keep", Value(0, "NameFile"));
 		Key(Keys.Enter);
+		Assert.Empty(World.Vehicles);
+	}
+
+	[Fact]
+	public void DeliverSpawnsTheStoredVehicleAndItsDriverBringsItToTheStreet()
+	{
+		Slot(3, "Fast", "PrimaryColor", "28", "NeonColor", "-65536", "BackNeonOn", "True", "extra4", "True", "turboState", "True", "Tune31", "3");
+		Script = new MechanicScript();
+		CallMechanic();
+		Key(Keys.M);
+		Key(Keys.Down);
+		Key(Keys.Down);
+		Key(Keys.Down);
+		Key(Keys.Enter);
+
+		Vehicle car = Assert.Single(World.Vehicles);
+		Assert.Equal(1234, car.Model.GetHashCode());
+		Assert.Equal("Fast", car.NumberPlate);
+		Assert.Equal((VehicleColor)28, car.PrimaryColor);
+		Assert.Equal(-65536, car.NeonLightsColor.ToArgb());
+		Assert.True(car.IsNeonLightsOn(VehicleNeonLight.Back) && car.IsExtraOn(4) && Function.Call<bool>(Hash.IS_TOGGLE_MOD_ON, car, 18));
+		Assert.Equal(3, car.GetMod(VehicleMod.Spoilers));
+		Assert.Equal("Fast", car.AttachedBlip.Name);
+		Assert.Equal(BlipColor.White, car.AttachedBlip.Color);
+		Assert.Equal(new Vector3(0, 0, 0), car.Position);
+		Ped driver = Assert.Single(World.Peds);
+		Assert.False(driver.IsInVehicle());
+		Assert.Equal(5, driver.Position.Y);
+	}
+
+	[Fact]
+	public void DeliverIgnoresEmptySlotsRefusesFarFromTheStreetAndKeepsOneVehicle()
+	{
+		new IniFile(Settings).WriteValue("Settings", "MECCANIC_BRING_YOU_THE_CAR", "false");
+		Slot(1, "Fast");
+		Script = new MechanicScript();
+		CallMechanic();
+		Key(Keys.M);
+		Key(Keys.Enter);
+		Key(Keys.Down);
+		Player.Position = new Vector3(0, 100, 0);
+		Key(Keys.Enter);
+		Assert.Contains("subtitle: NotNow.wav not Found", Output.ToString());
+		Assert.Empty(World.Vehicles);
+
+		Player.Position = new Vector3(40, 30, 0);
+		Key(Keys.Enter);
+		Vehicle first = Assert.Single(World.Vehicles);
+		Assert.Equal(new Vector3(40, 0, 0), first.Position);
+		Assert.Empty(World.Peds);
+
+		Player.CurrentVehicle = first;
+		CallMechanic();
+		Key(Keys.M);
+		Key(Keys.Enter);
+		Assert.False(first.Exists() || Player.IsInVehicle());
+		Assert.NotSame(first, Assert.Single(World.Vehicles));
+	}
+
+	[Fact]
+	public void DepotReleasesADestroyedVehicleOnlyFor5000()
+	{
+		Slot(1, "Fast", "Destroy", "False");
+		Game.Player.Money = 4999;
+		Script = new MechanicScript();
+		CallMechanic();
+		Key(Keys.M);
+		Key(Keys.Down);
+		Key(Keys.Enter);
+		Assert.Contains("subtitle: NotNow.wav not Found", Output.ToString());
+		Assert.Empty(World.Vehicles);
+		Assert.Equal(4999, Game.Player.Money);
+
+		Game.Player.Money = 7200;
+		Key(Keys.M);
+		Key(Keys.Enter);
+		Assert.Contains("notification: MORS MUTUAL: Your car is at our depot", Output.ToString());
+		Assert.Equal(2200, Game.Player.Money);
+		Assert.Equal(new Vector3(-220.068f, -1162.094f, 22.664f), Assert.Single(World.Vehicles).Position);
+		Assert.Empty(World.Peds);
+	}
+
+	[Fact]
+	public void SyncWritesTheDeliveredVehicleBackAndDropsItWithTheCharacter()
+	{
+		Slot(1, "Fast", "turboState", "False", "Tune16", "5", "frontWheelIndex", "5", "customTires", "False");
+		Script = new MechanicScript();
+		CallMechanic();
+		Key(Keys.M);
+		Key(Keys.Down);
+		Key(Keys.Enter);
+		Vehicle car = Assert.Single(World.Vehicles);
+		Player.CurrentVehicle = car;
+		car.SetMod(VehicleMod.Spoilers, 5, false);
+		car.PrimaryColor = (VehicleColor)12;
+		car.SetMod(VehicleMod.FrontWheels, 7, false);
+		Tick();
+		Assert.Equal(new[] { "5", "12", "False", "7", "False" },
+			new[] { "Tune31", "PrimaryColor", "turboState", "frontWheelIndex", "customTires" }.Select(key => Value(1, key)));
+		car.SetMod(VehicleMod.FrontWheels, 9, false);
+		Tick();
+		Assert.Equal("9", Value(1, "frontWheelIndex"));
+
+		car.Wreck();
+		Tick();
+		Assert.Equal(BlipColor.Red, car.AttachedBlip.Color);
+		Assert.Equal("False", Value(1, "Destroy"));
+
+		Game.Player.Character = new Ped();
+		Tick();
+		Assert.False(car.Exists() || car.AttachedBlip.Exists());
 		Assert.Empty(World.Vehicles);
 	}
 }
