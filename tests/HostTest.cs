@@ -13,8 +13,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Plays the host's part for MechanicScript, each test in a fresh working folder with a fresh player.</summary>
-public abstract class HostTest
+public abstract class HostTest : IDisposable
 {
+	private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 	protected const string Cars = @"scripts\MechanicSound\Saved_Cars.ini";
 	protected const string Settings = @"scripts\MechanicSound\Settings.ini";
 	protected readonly StringWriter Output = new StringWriter();
@@ -23,7 +24,6 @@ public abstract class HostTest
 
 	protected HostTest()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		Directory.CreateDirectory(folder);
 		Directory.SetCurrentDirectory(folder);
 		World.Vehicles.Clear();
@@ -31,6 +31,11 @@ public abstract class HostTest
 		Game.Player.Character = Player;
 		Game.Player.Money = 0;
 		Console.SetOut(Output);
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(folder, true);
 	}
 
 	protected void Tick(int ms = 0)

@@ -256,5 +256,6 @@ public class IniFileTests
 		File.Delete(path);
 		ini.WriteValue("Settings", "SAVE_CAR", "F2");
 		Assert.Equal(new[] { "[Settings]", "SAVE_CAR=F2" }, File.ReadAllLines(path));
+		File.Delete(path);
 	}
 }
