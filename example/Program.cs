@@ -55,6 +55,7 @@ static class Program
 			case "call": CustomiFruit.Dial(a[1]); break;
 			case "key": script.PressKey((Keys)Enum.Parse(typeof(Keys), a[1], true)); break;
 			case "type": Function.TypeOnKeyboard(string.Join(" ", a.Skip(1))); break;
+			case "cancel": Function.CancelKeyboard(); break;
 			case "car":
 				Vehicle car = World.CreateVehicle(int.Parse(a[1]), player.Position);
 				car.ClassType = a.Length > 2 ? (VehicleClass)Enum.Parse(typeof(VehicleClass), a[2], true) : VehicleClass.Compacts;
@@ -74,7 +75,7 @@ static class Program
 				}
 				break;
 			case "vehicles": World.Vehicles.ForEach(List); break;
-			default: Console.WriteLine("commands: call NAME, key KEY, type TEXT, car MODEL [CLASS], veh MEMBER ARGS, enter, wreck, goto X Y, money N, switch, wait MS, vehicles"); break;
+			default: Console.WriteLine("commands: call NAME, key KEY, type TEXT, cancel, car MODEL [CLASS], veh MEMBER ARGS, enter, wreck, goto X Y, money N, switch, wait MS, vehicles"); break;
 		}
 	}
 

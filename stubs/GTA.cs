@@ -427,8 +427,10 @@ namespace GTA.Native
 
 	public static class Function
 	{
-		// The on-screen keyboard's text: null while it is open and nothing has been typed.
+		// The on-screen keyboard's text: null while it is open and nothing has been typed; cancelled
+		// when the host closed it without text.
 		private static string keyboardText;
+		private static bool keyboardCancelled;
 		private static int keyboardMaxLength;
 		private static string text = "";
 		private static string sender = "";
@@ -438,6 +440,12 @@ namespace GTA.Native
 		public static void TypeOnKeyboard(string typed)
 		{
 			keyboardText = typed;
+		}
+
+		/// <summary>Host: the on-screen keyboard closed without text.</summary>
+		public static void CancelKeyboard()
+		{
+			keyboardCancelled = true;
 		}
 
 		public static void Call(Hash hash, params object[] args)
@@ -473,11 +481,12 @@ namespace GTA.Native
 					return ((Entity)args[0]).AttachedBlip = new Blip();
 				case Hash.DISPLAY_ONSCREEN_KEYBOARD:
 					keyboardText = null;
+					keyboardCancelled = false;
 					keyboardMaxLength = (int)args[7];
 					Console.WriteLine("keyboard: " + args[3]);
 					return null;
 				case Hash.UPDATE_ONSCREEN_KEYBOARD:
-					return keyboardText == null ? 0 : 1;
+					return keyboardCancelled ? 2 : keyboardText == null ? 0 : 1;
 				case Hash.GET_ONSCREEN_KEYBOARD_RESULT:
 					return keyboardText.Substring(0, System.Math.Min(keyboardText.Length, keyboardMaxLength));
 				case Hash._SET_NOTIFICATION_TEXT_ENTRY:
