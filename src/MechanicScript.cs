@@ -747,8 +747,9 @@ public class MechanicScript : Script
 	{
 		int status = Function.Call<int>(GTA.Native.Hash.UPDATE_ONSCREEN_KEYBOARD);
 
-			// Status 1 means the input was confirmed. Any other status leaves box set, so polling
-			// continues on the next tick.
+			// Status 1 means the input was confirmed. Status 0 means it is still being edited and
+			// leaves box set, so polling continues on the next tick. Any other status ends the save
+			// without a name and frees the slot again.
 			if (status == 1)
 			{
 				ini.IniFile MyIni = new IniFile(iniFold);
@@ -767,6 +768,13 @@ public class MechanicScript : Script
 				select = salvaIndex;
 				SpawnCarTest();
 				_menuPool.CloseAllMenus();
+			}
+			else if (status != 0)
+			{
+				IniFile MyIni = new IniFile(iniFold);
+				MyIni.WriteValue("Car" + salvaIndex, "Model", "");
+				box = false;
+				inSave = false;
 			}
 	}
 

@@ -62,6 +62,10 @@ public class JobTests : HostTest
 		Key(Keys.M);
 		Key(Keys.Down);
 		Key(Keys.F2);
+		Function.CancelKeyboard();
+		Tick();
+		Assert.Equal("", Value(1, "Model"));
+		Key(Keys.F2);
 		Function.TypeOnKeyboard("Fast");
 		Tick(100);
 
