@@ -293,7 +293,7 @@ public class MechanicScript : Script
 			}
 
 			// Buffer holds the character that ordered the vehicle. If the player character
-			// changes, the delivered vehicle and its blip are removed.
+			// changes, the delivered vehicle and its blip are removed and nothing more is synced.
 			if (MiaAuto != null && Buffer != player)
 			{
 				if (Icona.Exists())
@@ -302,6 +302,8 @@ public class MechanicScript : Script
 				}
 				MiaAuto.Delete();
 				numAuto = false;
+				MiaAuto = null;
+				return;
 			}
 
 			// The file is reloaded on every tick, and a key is written only when its value differs

@@ -240,6 +240,9 @@ public class JobTests : HostTest
 		Tick();
 		Assert.False(car.Exists() || car.AttachedBlip.Exists());
 		Assert.Empty(World.Vehicles);
+		new IniFile(Cars).WriteValue("Car1", "Destroy", "True");
+		Tick();
+		Assert.Equal("True", Value(1, "Destroy"));
 	}
 }
 
