@@ -627,7 +627,7 @@ public class MechanicScript : Script
 				{
 					// The slot of the currently delivered vehicle is refused, because onTick keeps
 					// writing that vehicle's state into it.
-					if (select == salvaIndex)
+					if (MiaAuto != null && select == salvaIndex)
 					{
 						UI.ShowSubtitle("~r~Now you can't save in this slot.", 2500);
 					}

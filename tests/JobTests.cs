@@ -60,17 +60,16 @@ public class JobTests : HostTest
 		car.ToggleExtra(1, true);
 		car.ToggleExtra(9, true);
 		Key(Keys.M);
-		Key(Keys.Down);
 		Key(Keys.F2);
 		Function.CancelKeyboard();
 		Tick();
-		Assert.Equal("", Value(1, "Model"));
+		Assert.Equal("", Value(0, "Model"));
 		Key(Keys.F2);
 		Function.TypeOnKeyboard("Fast");
 		Tick(100);
 
 		Assert.Equal(new[] { "1234", "28", "3", "True", "False", "True", "Fast", "Fast", "True" },
-			new[] { "Model", "PrimaryColor", "Tune31", "extra1", "extra2", "extra9", "NameFile", "PlateNum", "Destroy" }.Select(key => Value(1, key)));
+			new[] { "Model", "PrimaryColor", "Tune31", "extra1", "extra2", "extra9", "NameFile", "PlateNum", "Destroy" }.Select(key => Value(0, key)));
 		Assert.False(car.Exists());
 		Vehicle copy = Assert.Single(World.Vehicles);
 		Assert.Equal(1234, copy.Model.GetHashCode());
@@ -93,22 +92,23 @@ public class JobTests : HostTest
 		Key(Keys.M);
 		Key(Keys.F2);
 		Player.CurrentVehicle = World.CreateVehicle(77, Player.Position);
-		Key(Keys.F2);
 		Key(Keys.Down);
 		Key(Keys.Down);
 		Key(Keys.F2);
 		Key(Keys.Enter);
 		CallMechanic();
-		Player.CurrentVehicle = World.Vehicles.Last();
 		Key(Keys.M);
+		Key(Keys.F3);
+		Key(Keys.F2);
+		Player.CurrentVehicle = World.Vehicles.Last();
 		Key(Keys.Down);
 		Key(Keys.F2);
 
 		string[] refusals = Output.ToString().Split('\n').Where(line => line.StartsWith("subtitle: ~r~")).ToArray();
 		Assert.Equal(4, refusals.Length);
 		Assert.Contains("Can't store this vehicle!", refusals[0]);
-		Assert.Contains("Now you can't save in this slot.", refusals[1]);
-		Assert.Contains("This slot already occuped", refusals[2]);
+		Assert.Contains("This slot already occuped", refusals[1]);
+		Assert.Contains("Now you can't save in this slot.", refusals[2]);
 		Assert.Contains("This vehicle is already stored.", refusals[3]);
 		Assert.DoesNotContain("keyboard:", Output.ToString());
 		Assert.Equal("missing missing", Value(0, "Model") + " " + Value(3, "Model"));
