@@ -8,8 +8,6 @@ using GTA.Native;
 using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
-using System.Diagnostics.Eventing.Reader;
-using System.Windows.Forms.VisualStyles;
 using ini;
 using iFruitAddon;
 
@@ -481,7 +479,6 @@ public class MechanicScript : Script
 		{
 			if (File.Exists(PathMain + "NeedVehicle.wav"))
 			{
-				var player = Game.Player.Character;
 				SoundPlayer simpleSound = new SoundPlayer(PathMain + "NeedVehicle.wav");
 				simpleSound.Play();
 				UI.ShowSubtitle("I'm on the clock, what you want, some wheels?", 2300);
@@ -534,7 +531,6 @@ public class MechanicScript : Script
 		{
 			FileStream Create = File.Create(iniFold);
 			Create.Close();
-			ini.IniFile MyIni = new IniFile(iniFold);
 		}
 
 		if (!File.Exists(setting))
@@ -787,7 +783,6 @@ public class MechanicScript : Script
 
 	void SpawnCarTest()
 	{
-		Ped player = Game.Player.Character;
 		ScriptSettings property = ScriptSettings.Load(iniFold);
 		if (!inSave)
 		{
