@@ -513,7 +513,6 @@ public class MechanicScript : Script
 			else
 			{
 				destr[i] = "";
-				lista[i] = lista[i];
 			}
 		}
 	}
@@ -529,14 +528,12 @@ public class MechanicScript : Script
 		}
 		if (!File.Exists(iniFold))
 		{
-			FileStream Create = File.Create(iniFold);
-			Create.Close();
+			File.Create(iniFold).Close();
 		}
 
 		if (!File.Exists(setting))
 		{
-			FileStream Create = File.Create(setting);
-			Create.Close();
+			File.Create(setting).Close();
 			ini.IniFile MyIni = new IniFile(setting);
 			MyIni.WriteValue("Settings", "SAVE_CAR", "F2");
 			MyIni.WriteValue("Settings", "DELETE_CAR", "F3");
@@ -723,7 +720,7 @@ public class MechanicScript : Script
 
 						for (int i = 0; i < stats.Count; i++)
 						{
-							MyIni.WriteValue("Car" + salvaIndex, "Tune" + i, (stats[i]).ToString());
+							MyIni.WriteValue("Car" + salvaIndex, "Tune" + i, stats[i].ToString());
 						}
 
 						// The keyboard limit of 8 characters matters because the entered name also
@@ -753,8 +750,7 @@ public class MechanicScript : Script
 				ini.IniFile MyIni = new IniFile(iniFold);
 				string toInsert = Function.Call<string>(GTA.Native.Hash.GET_ONSCREEN_KEYBOARD_RESULT);
 				MyIni.WriteValue("Car" + salvaIndex, "NameFile", toInsert);
-				var plate = toInsert;
-				MyIni.WriteValue("Car" + salvaIndex, "PlateNum", plate);
+				MyIni.WriteValue("Car" + salvaIndex, "PlateNum", toInsert);
 				lista[salvaIndex] = toInsert;
 				box = false;
 				// inSave must be cleared before SpawnCarTest, otherwise the spawn is skipped. The
@@ -814,8 +810,7 @@ public class MechanicScript : Script
 					Function.Call<int>(GTA.Native.Hash._DRAW_NOTIFICATION, false, true);
 					// Money is at least 5000 here, so the result equals money minus 5000. Example:
 					// 7200 becomes 2200.
-					int x = Math.Abs(Game.Player.Money - 5000);
-					Game.Player.Money = x;
+					Game.Player.Money = Math.Abs(Game.Player.Money - 5000);
 					// This sends the spawn to the depot and skips the drive to the player. It is
 					// reset at the end of AutoFunction.
 					assicurazione = true;
@@ -896,17 +891,15 @@ public class MechanicScript : Script
 		vett.PrimaryColor = property.GetValue<VehicleColor>("Car" + select, "PrimaryColor", VehicleColor.PureWhite);
 		vett.SecondaryColor = property.GetValue<VehicleColor>("Car" + select, "SecondaryColor", VehicleColor.PureWhite);
 		vett.DashboardColor = property.GetValue<VehicleColor>("Car" + select, "DashColor", VehicleColor.PureWhite);
-		string asd = (property.GetValue<string>("Car" + select, "NeonColor", "Empty"));
 		// Neon and smoke colours are stored as ARGB integers. Convert.ToInt32 throws if the key is
 		// missing and the default "Empty" is returned.
-		Color color = Color.FromArgb(Convert.ToInt32(asd));
-		vett.NeonLightsColor = color;
+		Color neonColor = Color.FromArgb(Convert.ToInt32(property.GetValue<string>("Car" + select, "NeonColor", "Empty")));
+		vett.NeonLightsColor = neonColor;
 		vett.PearlescentColor = property.GetValue<VehicleColor>("Car" + select, "pearlColor", VehicleColor.PureWhite);
 		vett.RimColor = property.GetValue<VehicleColor>("Car" + select, "rimColor", VehicleColor.PureWhite);
-		string s = (property.GetValue<string>("Car" + select, "smokeColor", "Empty"));
-		Color c = Color.FromArgb(Convert.ToInt32(s));
-		vett.NeonLightsColor = color;
-		vett.TireSmokeColor = c;
+		Color smokeColor = Color.FromArgb(Convert.ToInt32(property.GetValue<string>("Car" + select, "smokeColor", "Empty")));
+		vett.NeonLightsColor = neonColor;
+		vett.TireSmokeColor = smokeColor;
 		vett.TrimColor = property.GetValue<VehicleColor>("Car" + select, "trimColor", VehicleColor.PureWhite);
 		vett.SetNeonLightsOn(VehicleNeonLight.Back, property.GetValue<bool>("Car" + select, "BackNeonOn", false));
 		vett.SetNeonLightsOn(VehicleNeonLight.Front, property.GetValue<bool>("Car" + select, "FrontNeonOn", false));
@@ -955,7 +948,7 @@ public class MechanicScript : Script
 
 	internal static bool IsRoadVehicle(Vehicle v)
 	{
-		if (v.ClassType != VehicleClass.Boats && v.ClassType != VehicleClass.Helicopters && v.ClassType != VehicleClass.Trains && v.ClassType != VehicleClass.Planes) return true; else return false;
+		return v.ClassType != VehicleClass.Boats && v.ClassType != VehicleClass.Helicopters && v.ClassType != VehicleClass.Trains && v.ClassType != VehicleClass.Planes;
 	}
 
 	/// <summary>
@@ -970,26 +963,22 @@ public class MechanicScript : Script
 		{
 			if (assicurazione)
 			{
-				Vector3 pos = new Vector3(-220.068f, -1162.094f, 22.664f);
-				return pos;
+				return new Vector3(-220.068f, -1162.094f, 22.664f);
 			}
 			else
 			{
-				Vector3 pos = World.GetNextPositionOnStreet(player.Position.Around(20.0f), true);
-				return pos;
+				return World.GetNextPositionOnStreet(player.Position.Around(20.0f), true);
 			}
 		}
 		else
 		{
 			if (assicurazione)
 			{
-				Vector3 pos = new Vector3(-220.068f, -1162.094f, 22.664f);
-				return pos;
+				return new Vector3(-220.068f, -1162.094f, 22.664f);
 			}
 			else
 			{
-				Vector3 pos = World.GetNextPositionOnStreet(player.Position, true);
-				return pos;
+				return World.GetNextPositionOnStreet(player.Position, true);
 			}
 		}
 	}
