@@ -51,7 +51,7 @@ public class MechanicScript : Script
 	const string iniFold = @"scripts\MechanicSound\Saved_Cars.ini";
 	const string setting = @"scripts\MechanicSound\Settings.ini";
 
-	private ScriptSettings config = ScriptSettings.Load(PathMain + "Settings.ini");
+	private ScriptSettings config = ScriptSettings.Load(setting);
 
 	/// <summary>
 	/// Slot count. It must match the length of lista, destr, model, PlateNum and modelINT and the
@@ -103,9 +103,9 @@ public class MechanicScript : Script
 
 	private CustomiFruit ifruit = new CustomiFruit();
 
-	private string[] model = new string[25];
-	private string[] PlateNum = new string[25];
-	private int[] modelINT = new int[25];
+	private string[] model = new string[MAXVETT];
+	private string[] PlateNum = new string[MAXVETT];
+	private int[] modelINT = new int[MAXVETT];
 
 
 	private int salvaIndex = 0;
