@@ -48,7 +48,7 @@ public class MechanicScript : Script
 	private UIMenuItem car25;
 
 	const string PathMain = @"scripts\MechanicSound\";
-	const string iniFold = @"scripts\MechanicSound\Saved_Cars.ini";
+	const string savedCarsIni = @"scripts\MechanicSound\Saved_Cars.ini";
 	const string setting = @"scripts\MechanicSound\Settings.ini";
 
 	private ScriptSettings config = ScriptSettings.Load(setting);
@@ -212,7 +212,7 @@ public class MechanicScript : Script
 
 		menu.OnItemSelect += (sender, item, index) =>
 		{
-			ScriptSettings property = ScriptSettings.Load(iniFold);
+			ScriptSettings property = ScriptSettings.Load(savedCarsIni);
 			// Only a slot that already has a name can be summoned. Empty slots ignore selection.
 			if (property.GetValue<string>("Car" + index, "NameFile", "") != "")
 			{
@@ -306,8 +306,8 @@ public class MechanicScript : Script
 
 			// The file is reloaded on every tick, and a key is written only when its value differs
 			// from the stored one. This limits disk writes to actual changes.
-			ScriptSettings property = ScriptSettings.Load(iniFold);
-			IniFile MyIni = new IniFile(iniFold);
+			ScriptSettings property = ScriptSettings.Load(savedCarsIni);
+			IniFile MyIni = new IniFile(savedCarsIni);
 
 			if (!(MiaAuto.NumberPlateType == property.GetValue<NumberPlateType>("Car" + select, "plateType", NumberPlateType.BlueOnWhite1)))
 			{
@@ -497,7 +497,7 @@ public class MechanicScript : Script
 
 	public void Impostaz()
 	{
-		ScriptSettings property = ScriptSettings.Load(iniFold);
+		ScriptSettings property = ScriptSettings.Load(savedCarsIni);
 
 		for (int i = 0; i < MAXVETT; i++)
 		{
@@ -526,9 +526,9 @@ public class MechanicScript : Script
 		{
 			System.IO.Directory.CreateDirectory(PathMain);
 		}
-		if (!File.Exists(iniFold))
+		if (!File.Exists(savedCarsIni))
 		{
-			File.Create(iniFold).Close();
+			File.Create(savedCarsIni).Close();
 		}
 
 		if (!File.Exists(setting))
@@ -543,8 +543,8 @@ public class MechanicScript : Script
 
 	private void delCar(object sender, KeyEventArgs e)
 	{
-		ScriptSettings property = ScriptSettings.Load(iniFold);
-		IniFile MyIni = new IniFile(iniFold);
+		ScriptSettings property = ScriptSettings.Load(savedCarsIni);
+		IniFile MyIni = new IniFile(savedCarsIni);
 
 		if (e.KeyCode == DelCar && attivo)
 		{
@@ -604,7 +604,7 @@ public class MechanicScript : Script
 
 	private void SaveCarKey(object sender, KeyEventArgs e)
 	{
-		ScriptSettings property = ScriptSettings.Load(iniFold);
+		ScriptSettings property = ScriptSettings.Load(savedCarsIni);
 
 		if (e.KeyCode == SaveCar && attivo)
 		{
@@ -633,7 +633,7 @@ public class MechanicScript : Script
 						// inSave blocks Backspace closing and makes SpawnCarTest return until
 						// naming finishes.
 						inSave = true;
-						IniFile MyIni = new IniFile(iniFold);
+						IniFile MyIni = new IniFile(savedCarsIni);
 						Vehicle auto = player.CurrentVehicle;
 						// The model is stored as its hash code string. AutoFunction parses it back
 						// with int.Parse.
@@ -747,7 +747,7 @@ public class MechanicScript : Script
 			// without a name and frees the slot again.
 			if (status == 1)
 			{
-				ini.IniFile MyIni = new IniFile(iniFold);
+				ini.IniFile MyIni = new IniFile(savedCarsIni);
 				string toInsert = Function.Call<string>(GTA.Native.Hash.GET_ONSCREEN_KEYBOARD_RESULT);
 				MyIni.WriteValue("Car" + salvaIndex, "NameFile", toInsert);
 				MyIni.WriteValue("Car" + salvaIndex, "PlateNum", toInsert);
@@ -765,7 +765,7 @@ public class MechanicScript : Script
 			}
 			else if (status != 0)
 			{
-				IniFile MyIni = new IniFile(iniFold);
+				IniFile MyIni = new IniFile(savedCarsIni);
 				MyIni.WriteValue("Car" + salvaIndex, "Model", "");
 				box = false;
 				inSave = false;
@@ -779,7 +779,7 @@ public class MechanicScript : Script
 
 	void SpawnCarTest()
 	{
-		ScriptSettings property = ScriptSettings.Load(iniFold);
+		ScriptSettings property = ScriptSettings.Load(savedCarsIni);
 		if (!inSave)
 		{
 
@@ -851,7 +851,7 @@ public class MechanicScript : Script
 		numAuto = true;
 
 
-		ScriptSettings property = ScriptSettings.Load(iniFold);
+		ScriptSettings property = ScriptSettings.Load(savedCarsIni);
 		model[select] = property.GetValue<string>("Car" + select, "Model", "Empty");
 		// Throws if Model is not a number. The menu only reaches this for slots that have a name.
 		modelINT[select] = int.Parse(model[select]);
