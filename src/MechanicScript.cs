@@ -84,7 +84,7 @@ public class MechanicScript : Script
 
 	private int select = 0;
 
-	private bool numAuto = false;
+	private bool carDelivered = false;
 
 	private bool inSave = false;
 
@@ -92,7 +92,7 @@ public class MechanicScript : Script
 
 	private Blip Icona = null;
 
-	private Ped Buffer = null;
+	private Ped Owner = null;
 
 	/// <summary>
 	/// One display name per slot and one description per slot. Impostaz refills both from the ini
@@ -290,16 +290,16 @@ public class MechanicScript : Script
 				Icona.Color = BlipColor.Red;
 			}
 
-			// Buffer holds the character that ordered the vehicle. If the player character
+			// Owner holds the character that ordered the vehicle. If the player character
 			// changes, the delivered vehicle and its blip are removed and nothing more is synced.
-			if (MiaAuto != null && Buffer != player)
+			if (MiaAuto != null && Owner != player)
 			{
 				if (Icona.Exists())
 				{
 					Icona.Remove();
 				}
 				MiaAuto.Delete();
-				numAuto = false;
+				carDelivered = false;
 				MiaAuto = null;
 				return;
 			}
@@ -823,11 +823,11 @@ public class MechanicScript : Script
 	Vehicle AutoFunction()
 	{
 		Ped player = Game.Player.Character;
-		Buffer = player;
+		Owner = player;
 		Vehicle InVei = player.CurrentVehicle;
 		// Keeps one delivered vehicle at a time. A previous one is removed before the new one
 		// spawns, after the player has been taken out of it.
-		if (numAuto)
+		if (carDelivered)
 		{
 			if (MiaAuto.Exists())
 			{
@@ -844,11 +844,11 @@ public class MechanicScript : Script
 				{
 					Icona.Remove();
 				}
-				numAuto = false;
+				carDelivered = false;
 				MiaAuto.Delete();
 			}
 		}
-		numAuto = true;
+		carDelivered = true;
 
 
 		ScriptSettings property = ScriptSettings.Load(savedCarsIni);
