@@ -635,7 +635,7 @@ public class MechanicScript : Script
 						inSave = true;
 						IniFile MyIni = new IniFile(savedCarsIni);
 						Vehicle auto = player.CurrentVehicle;
-						// The model is stored as its hash code string. AutoFunction parses it back
+						// The model is stored as its hash code string. DeliverCar parses it back
 						// with int.Parse.
 						var Model = auto.Model.GetHashCode();
 						var Destroy = auto.IsAlive;
@@ -786,7 +786,7 @@ public class MechanicScript : Script
 
 			if (property.GetValue<bool>("Car" + select, "Destroy", true))
 			{
-				MiaAuto = AutoFunction();
+				MiaAuto = DeliverCar();
 			}
 			else
 			{
@@ -812,15 +812,15 @@ public class MechanicScript : Script
 					// 7200 becomes 2200.
 					Game.Player.Money = Math.Abs(Game.Player.Money - 5000);
 					// This sends the spawn to the depot and skips the drive to the player. It is
-					// reset at the end of AutoFunction.
+					// reset at the end of DeliverCar.
 					assicurazione = true;
-					MiaAuto = AutoFunction();
+					MiaAuto = DeliverCar();
 				}
 			}
 		}
 	}
 
-	Vehicle AutoFunction()
+	Vehicle DeliverCar()
 	{
 		Ped player = Game.Player.Character;
 		Owner = player;
